@@ -37,7 +37,7 @@ namespace CVDownloader.Tests
             app.WaitForExit();
             Assert.Equal(Site("a.rar"), Saved("简历_A.rar"));
             Assert.Equal(Site("b.zip"), Saved("简历B.rar"));
-            Assert.False(File.Exists(Path.Combine(work, "Files\\", "简历C.rar")));
+            Assert.Equal(3, Directory.GetFiles(Path.Combine(work, "Files\\")).Length);
             Assert.Equal(Site("d.doc"), Saved("简历D.doc"));
             Assert.Matches(@"PageIndex\s*=\s*4\s*$", File.ReadAllText(Cfg));
         }
