@@ -20,10 +20,7 @@ namespace CVDownloader.Tests
         public ProgramTests()
         {
             var site = Start(null, Path.Combine(Dir, "ChinazSite.dll"), "--urls", "http://127.0.0.1:0");
-            string line;
-            while (!(line = site.StandardOutput.ReadLine()).Contains("Now listening on: "))
-            {
-            }
+            var line = ReadUntil(site, "Now listening on: ");
             proxy = line.Substring(line.IndexOf("http://"));
             site.StandardOutput.ReadToEndAsync();
         }
