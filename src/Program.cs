@@ -27,9 +27,9 @@ namespace CVDownloader
             }
             var url = "http://sc.chinaz.com/jianli/free.html";
             var currentUrl = AppDomain.CurrentDomain.BaseDirectory+"\\cfg.ini";
-            // Listing pages 1 and 2 are never fetched by the loop below; a fresh start fetches
-            // only free.html before jumping to this page.
-            var pageIndex = 3; //默认开始从第3页开始
+            // Listing page 1 is free.html, fetched only by a fresh start; the loop below starts
+            // at this page.
+            var pageIndex = 2; //默认开始从第2页开始
             if(status==1)
             {
                 DownLoadByUrl(url, 1);
@@ -39,9 +39,9 @@ namespace CVDownloader
             {
                 if (File.Exists(currentUrl))
                 {
-                    // A missing or unparsable saved value reads as 0 and falls back to page 3.
-                    var p = INIHelper.ReadString("PageIndex", "Cfg", "3", currentUrl).ToInt();
-                    pageIndex = p == 0 ? 3 : p;
+                    // A missing or unparsable saved value reads as 0 and falls back to page 2.
+                    var p = INIHelper.ReadString("PageIndex", "Cfg", "2", currentUrl).ToInt();
+                    pageIndex = p == 0 ? 2 : p;
                 }
             }
 

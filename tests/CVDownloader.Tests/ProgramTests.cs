@@ -26,7 +26,7 @@ namespace CVDownloader.Tests
         }
 
         [Fact]
-        public void FreshStartSavesPageOneWithRetryThenWalksFromPageThree()
+        public void FreshStartSavesPageOneWithRetryThenWalksFromPageTwo()
         {
             var app = Run("1");
             Assert.NotNull(ReadUntil(app, "开始初始化5页数据"));
@@ -34,7 +34,8 @@ namespace CVDownloader.Tests
             app.WaitForExit();
             Assert.Equal(Site("a.rar"), Saved("简历_A.rar"));
             Assert.Equal(Site("b.zip"), Saved("简历B.rar"));
-            Assert.Equal(3, Directory.GetFiles(Path.Combine(work, "Files\\")).Length);
+            Assert.Equal(Site("f.rar"), Saved("简历F.rar"));
+            Assert.Equal(4, Directory.GetFiles(Path.Combine(work, "Files\\")).Length);
             Assert.Equal(Site("d.doc"), Saved("简历D.doc"));
             Assert.Matches(@"PageIndex\s*=\s*4\s*$", File.ReadAllText(Cfg));
         }
@@ -47,6 +48,14 @@ namespace CVDownloader.Tests
             Assert.True(app.WaitForExit(30000));
             Assert.Equal(Site("e.rar"), File.ReadAllBytes(Assert.Single(Directory.GetFiles(Path.Combine(work, "Files\\")))));
             Assert.Matches(@"PageIndex\s*=\s*435\s*$", File.ReadAllText(Cfg));
+        }
+
+        [Fact]
+        public void ResumeWithNoSavedPageStartsAtPageTwo()
+        {
+            File.WriteAllText(Cfg, "[Cfg]\n");
+            var app = Run("2");
+            Assert.Contains("开始初始化2页数据", ReadUntil(app, "开始初始化"));
         }
 
         [Fact]
