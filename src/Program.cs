@@ -26,7 +26,7 @@ namespace CVDownloader
                 status = 1;
             }
             var url = "http://sc.chinaz.com/jianli/free.html";
-            var currentUrl = AppDomain.CurrentDomain.BaseDirectory+"\\cfg.ini";
+            var cfgPath = AppDomain.CurrentDomain.BaseDirectory+"\\cfg.ini";
             // Listing page 1 is free.html, fetched only by a fresh start; the loop below starts
             // at this page.
             var pageIndex = 2; //默认开始从第2页开始
@@ -37,10 +37,10 @@ namespace CVDownloader
             else 
               //读取本地缓存地址
             {
-                if (File.Exists(currentUrl))
+                if (File.Exists(cfgPath))
                 {
                     // A missing or unparsable saved value reads as 0 and falls back to page 2.
-                    var p = INIHelper.ReadString("PageIndex", "Cfg", "2", currentUrl).ToInt();
+                    var p = INIHelper.ReadString("PageIndex", "Cfg", "2", cfgPath).ToInt();
                     pageIndex = p == 0 ? 2 : p;
                 }
             }
@@ -53,7 +53,7 @@ namespace CVDownloader
                 // repeats that whole page on resume.
                 DownLoadByUrl(url,i);
                 //存储当前页码
-                INIHelper.WriteString("PageIndex", "Cfg", i.ToString(), currentUrl);
+                INIHelper.WriteString("PageIndex", "Cfg", i.ToString(), cfgPath);
             }
             Console.ReadKey();
         }
