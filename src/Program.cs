@@ -40,8 +40,8 @@ namespace CVDownloader
                 if (File.Exists(cfgPath))
                 {
                     // A missing or unparsable saved value reads as 0 and falls back to page 2.
-                    var p = INIHelper.ReadString("PageIndex", "Cfg", "2", cfgPath).ToInt();
-                    pageIndex = p == 0 ? 2 : p;
+                    var p = INIHelper.ReadString("PageIndex", "Cfg", pageIndex.ToString(), cfgPath).ToInt();
+                    pageIndex = p == 0 ? pageIndex : p;
                 }
             }
 
